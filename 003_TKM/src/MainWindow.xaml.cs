@@ -86,7 +86,7 @@ namespace TKM
 
             // This must be set before UpdataChip at the end, which re-enters the handler of
             // whichever view startup names.
-            TKStart.startup = TKStart.SelectForm.TKDebug; //打开起始界面为debug 用户点击相应按钮会变化
+            TKStart.startup = TKStart.SelectForm.Debug; //打开起始界面为debug 用户点击相应按钮会变化
             // The debug view is built here, so Button_Click later finds debug_main non-null and
             // reuses it.
             debug_main = new DebugMainControl();
@@ -328,7 +328,7 @@ namespace TKM
         {
             // Already on the debug view, the port check is skipped, so UpdataChip can re-enter
             // this handler while a port is open.
-            if (TKStart.startup == TKStart.SelectForm.TKConfig || TKStart.startup == TKStart.SelectForm.TKInteractive)
+            if (TKStart.startup == TKStart.SelectForm.Setting || TKStart.startup == TKStart.SelectForm.Interactive)
             {
                 if (DebugStartControl.OpenCommIsOk)
                 {
@@ -343,7 +343,7 @@ namespace TKM
             btn_debug.Background = Brushes.LightSkyBlue;
             btn_config.Background = null;
             btn_Interactive.Background = null;
-            TKStart.startup = TKStart.SelectForm.TKDebug;
+            TKStart.startup = TKStart.SelectForm.Debug;
             // The canvas holds one view at a time. Views live in fields and are re-added, so their
             // state survives switching.
             Canvas_main.Children.Clear();
@@ -368,7 +368,7 @@ namespace TKM
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             // 检测串口是否被占用
-            if (TKStart.startup == TKStart.SelectForm.TKDebug || TKStart.startup == TKStart.SelectForm.TKInteractive)
+            if (TKStart.startup == TKStart.SelectForm.Debug || TKStart.startup == TKStart.SelectForm.Interactive)
             {
                 if (DebugStartControl.OpenCommIsOk)
                 {
@@ -382,7 +382,7 @@ namespace TKM
             btn_debug.Background = null;
             btn_config.Background = Brushes.LightSkyBlue;
             btn_Interactive.Background = null;
-            TKStart.startup = TKStart.SelectForm.TKConfig;
+            TKStart.startup = TKStart.SelectForm.Setting;
             Canvas_main.Children.Clear();
             if (config_main == null)
             {
@@ -446,7 +446,7 @@ namespace TKM
         private void btn_Interactive_Click(object sender, RoutedEventArgs e)
         {
             // 检测串口是否被占用
-            if (TKStart.startup == TKStart.SelectForm.TKDebug || TKStart.startup == TKStart.SelectForm.TKConfig)
+            if (TKStart.startup == TKStart.SelectForm.Debug || TKStart.startup == TKStart.SelectForm.Setting)
             {
                 if (DebugStartControl.OpenCommIsOk)
                 {
@@ -459,7 +459,7 @@ namespace TKM
             btn_debug.Background = null;
             btn_config.Background = null;
             btn_Interactive.Background = Brushes.LightSkyBlue;
-            TKStart.startup = TKStart.SelectForm.TKInteractive;
+            TKStart.startup = TKStart.SelectForm.Interactive;
             Canvas_main.Children.Clear();
             if (interactive_main == null)
             {
@@ -607,16 +607,16 @@ namespace TKM
 
             // Exactly one branch runs. config_main and interactive_main are non-null here because
             // the re-entered handler creates them first.
-            if (TKStart.startup == TKStart.SelectForm.TKConfig)
+            if (TKStart.startup == TKStart.SelectForm.Setting)
             {
                 Button_Click_1(null, null);
                 config_main.InitApplication();
             }
-            if (TKStart.startup == TKStart.SelectForm.TKDebug)
+            if (TKStart.startup == TKStart.SelectForm.Debug)
             {
                 Button_Click(null, null);
             }
-            if (TKStart.startup == TKStart.SelectForm.TKInteractive)
+            if (TKStart.startup == TKStart.SelectForm.Interactive)
             {
                 btn_Interactive_Click(null, null);
                 interactive_main.SetInit();

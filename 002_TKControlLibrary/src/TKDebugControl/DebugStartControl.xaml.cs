@@ -417,7 +417,7 @@ namespace TKControlLibrary.TKDebugControl
             cb_name.ItemsSource = ComList;
             cb_name.DisplayMemberPath = "Com";
        
-            InteractiveState Now = TKInteractive.Interactive_Now_State;
+            TKInteractive.InteractiveState Now = TKInteractive.Interactive_Now_State;
 
             //以下两行为监听串口插拔的方法,可以不用管。
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;//监听插拔串口，，需要一个句柄所以需要窗体名称

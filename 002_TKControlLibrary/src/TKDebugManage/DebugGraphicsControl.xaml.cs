@@ -247,7 +247,7 @@ namespace TKControlLibrary.TKDebugManage
 
             // Curves are drawn only while the debugger is reading; otherwise only the grid is
             // shown.
-            if (debugger.State == State.Reading)
+            if (debugger.State == Debugger.DebugState.Transfer)
             {
                 if (cb_sample.IsChecked.Value)
                 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static TKChip.ChipComm;
 using static TKControlLibrary.TKDebugManage.Debugger;
 using System.Collections.Generic;
 using System.Windows.Controls.Primitives;
@@ -216,6 +215,42 @@ namespace TKControlLibrary.TKDebugManage
             paints = new DebugGraphicsControl[9];
             cb_paint_count.SelectedIndex = 0;
             SetPaintCount(1);
+        }
+
+        /// <summary>
+        /// 把调试器放入队列的数据行移到列表中并显示最新一行，状态信息交给setstartmsg
+        /// </summary>
+        private void Message_timer_Tick(object sender, EventArgs e)
+        {
+            Queue<string> messages = MessageQueue;
+            int count = lb_message.Items.Count;
+            lock (messages)
+            {
+                while (messages.Count > 0)
+                {
+                    lb_message.Items.Add(messages.Dequeue());
+                }
+            }
+            if (lb_message.Items.Count > count)
+            {
+                lb_message.ScrollIntoView(lb_message.Items[lb_message.Items.Count - 1]);
+            }
+            List<string> status = new List<string>();
+            lock (StatusQueue)
+            {
+                while (StatusQueue.Count > 0)
+                {
+                    status.Add(StatusQueue.Dequeue());
+                }
+            }
+            foreach (string str in status)
+            {
+                setstartmsg?.Invoke(str);
+            }
+        }
+
+        private void SListView_ItemDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using TKControlLibrary.TKViewControl;
 using System.Windows;
 using TKControlLibrary.TKDebugManage;
 using TKChipClassLibrary;

@@ -1348,9 +1348,9 @@ namespace TKControlLibrary.TKInteractiveControl
 
             OtherSettingControl s = new OtherSettingControl();
             s.Init(((TKButtonSetting)TKStart.tKChip.SelectedTKApplication.TKSettings[0]).Others);            
-            Dictionary<string, string> name_range = s.NameToTextBoxRange;
+            Dictionary<string, Tuple<int, int>> name_range = s.NameToTextBoxRange;
             Dictionary<string, string> name_comment = s.NameToComment;
-            Dictionary<string, InputType> name_inputtype = s.NameToInputControl;
+            Dictionary<string, Tuple<string, Control>> name_inputtype = s.NameToInputControl;
             Dictionary<string, string> name_value = s.GetNameToValue(((TKButtonSetting)TKStart.tKChip.SelectedTKApplication.TKSettings[0]).Others);
             foreach (KeyValuePair<string, string> pair in name_value)
             {
