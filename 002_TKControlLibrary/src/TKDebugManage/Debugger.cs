@@ -77,6 +77,10 @@ namespace TKControlLibrary.TKDebugManage
         public List<Queue<int>> FilteringData { get; } = new List<Queue<int>>();
         public List<Queue<int>> BaselineData { get; } = new List<Queue<int>>();
         public List<Queue<int>> DeltaData { get; } = new List<Queue<int>>();
+        /// <summary>
+        /// 四种数据队列，顺序与OutputType相同
+        /// </summary>
+        private List<Queue<int>>[] AllData { get { return new[] { SamplingData, FilteringData, BaselineData, DeltaData }; } }
 
         public int sampleFlag = 1;
         public int filterFlag = 1;
@@ -134,7 +138,7 @@ namespace TKControlLibrary.TKDebugManage
             {
                 return false;
             }
-            foreach (List<Queue<int>> list in new[] { SamplingData, FilteringData, BaselineData, DeltaData })
+            foreach (List<Queue<int>> list in AllData)
             {
                 foreach (Queue<int> queue in list)
                 {
@@ -198,7 +202,7 @@ namespace TKControlLibrary.TKDebugManage
                 return false;
             }
             int count = reply[0];
-            foreach (List<Queue<int>> list in new[] { SamplingData, FilteringData, BaselineData, DeltaData })
+            foreach (List<Queue<int>> list in AllData)
             {
                 while (list.Count < count)
                 {
@@ -364,7 +368,7 @@ namespace TKControlLibrary.TKDebugManage
             {
                 byte[] commands = { CMD_SAMPLE, CMD_FILTER, CMD_BASELINE, CMD_DELTA };
                 int[] flags = { sampleFlag, filterFlag, baselineFlag, deltaFlag };
-                List<Queue<int>>[] stores = { SamplingData, FilteringData, BaselineData, DeltaData };
+                List<Queue<int>>[] stores = AllData;
                 for (int kind = 0; kind < commands.Length; kind++)
                 {
                     if (flags[kind] != 1 && kind != output_type && !(kind == 3 && keyFlag == 1))
