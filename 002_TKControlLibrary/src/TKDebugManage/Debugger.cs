@@ -371,7 +371,7 @@ namespace TKControlLibrary.TKDebugManage
                 List<Queue<int>>[] stores = AllData;
                 for (int kind = 0; kind < commands.Length; kind++)
                 {
-                    if (flags[kind] != 1 && kind != output_type && !(kind == 3 && keyFlag == 1))
+                    if (flags[kind] != 1 && kind != output_type && !(commands[kind] == CMD_DELTA && keyFlag == 1))
                     {
                         continue;
                     }
@@ -396,7 +396,7 @@ namespace TKControlLibrary.TKDebugManage
                     {
                         output = values;
                     }
-                    if (kind == 3)
+                    if (commands[kind] == CMD_DELTA)
                     {
                         delta = values;
                     }
