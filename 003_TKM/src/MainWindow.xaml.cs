@@ -40,7 +40,7 @@ namespace TKM
             TKStart.exe_path = exe_path;
             TKStart.chipList = GetChipList(exe_path);
             // chipInfo.txt holds the last choice as ChipName#ChipItemName, as UpdataChip writes
-            // it. If the chip name matches but no item does, only tKChip is set.
+            // it. If no listed chip and item match it, the default below is used.
             if (File.Exists(TKStart.exe_path + "\\chipInfo.txt"))  //读取到芯片信息
             {
                 string chipinfo = WindowHelper.LogRead();
@@ -65,10 +65,10 @@ namespace TKM
                 }
 
             }
-            else
+            if (TKStart.tKChipItem == null)
             {
-                // With no saved choice, the first chip that has at least one item is used,
-                // together with its first item.
+                // With no saved choice, or one that matches no item, the first chip that has at
+                // least one item is used, together with its first item.
                 foreach (TKChip chip in TKStart.chipList)
                 {
                     if (chip.TKChipItems.Count != 0)
