@@ -366,8 +366,7 @@ namespace TKControlLibrary.TKConfigControl
                 }
                 else
                 {
-                    // The temp file is removed even on failure, so the OpenOrCreate write on the
-                    // next run does not inherit its content.
+                    // The temp file is removed even on failure.
                     File.Delete(fileh);
                     MessageBox.Show("项目生成失败");
                     ShowErrorControl();
@@ -509,7 +508,7 @@ namespace TKControlLibrary.TKConfigControl
                     {
                         foreach (ChannelSettingItem wp in TKStart.now_fsc.secondProgramme1.Second_WrapPanel.Children)
                         {
-                            if (wp.Name == "TK_Channel" + i.ToString())
+                            if (wp.Name == "TKMODE2_Channel" + i.ToString())
                             {
                                 // This reads TKMODE2 thresholds from ItemDict, and this method
                                 // does not refresh them. They must already exist there, or the
@@ -860,36 +859,47 @@ namespace TKControlLibrary.TKConfigControl
                 }
 
                 // ReadSubtree limits parsing to TouchSetting's children, and each section reader
-                // consumes only its own element.
-                XmlReader sub_reader = reader.ReadSubtree();
-
-                while (sub_reader.Read())
+                // consumes only its own element. A section that fails to read ends the load with
+                // a failure message, and the file is closed either way.
+                try
                 {
-                    if (sub_reader.IsStartElement())
+                    XmlReader sub_reader = reader.ReadSubtree();
+
+                    while (sub_reader.Read())
                     {
-                        if (sub_reader.Name == "ButtonSetting")
+                        if (sub_reader.IsStartElement())
                         {
-                            readButtonSettingXmlFile(sub_reader);
-                        }
-                        if (sub_reader.Name == "HighLevelSetting")
-                        {
-                            readHighLevelSettingXmlFile(sub_reader);
-                        }
-                        if (sub_reader.Name == "SecondProgram")
-                        {
-                            readSecondProgramXmlFile(sub_reader);
-                        }
-                        if (sub_reader.Name == "MatrixSetting")
-                        {
-                            readMatrixSettingXmlFile(sub_reader);
-                        }
-                        if (sub_reader.Name == "OutputSetting")
-                        {
-                            readOutputSettingXmlFile(sub_reader);
+                            if (sub_reader.Name == "ButtonSetting")
+                            {
+                                readButtonSettingXmlFile(sub_reader);
+                            }
+                            if (sub_reader.Name == "HighLevelSetting")
+                            {
+                                readHighLevelSettingXmlFile(sub_reader);
+                            }
+                            if (sub_reader.Name == "SecondProgram")
+                            {
+                                readSecondProgramXmlFile(sub_reader);
+                            }
+                            if (sub_reader.Name == "MatrixSetting")
+                            {
+                                readMatrixSettingXmlFile(sub_reader);
+                            }
+                            if (sub_reader.Name == "OutputSetting")
+                            {
+                                readOutputSettingXmlFile(sub_reader);
+                            }
                         }
                     }
                 }
-                reader.Close();
+                catch (Exception)
+                {
+                    MessageBox.Show("载入失败");
+                }
+                finally
+                {
+                    reader.Close();
+                }
             }), null);
         }
 
@@ -1031,9 +1041,8 @@ namespace TKControlLibrary.TKConfigControl
                                     {
                                         foreach (ChannelSettingItem wp in TKStart.now_fsc.secondProgramme1.Second_WrapPanel.Children)
                                         {
-                                            // The rows in Second_WrapPanel are matched by the
-                                            // "TKMODE2_Channel" prefix here, but verifyConfig
-                                            // matches the same panel by "TK_Channel".
+                                            // The rows in Second_WrapPanel are named with the
+                                            // "TKMODE2_Channel" prefix.
                                             if (wp.Name == "TKMODE2_Channel" + i.ToString())
                                             {
                                                 wp.SetValue(secondsReader.GetAttribute("TKMODE2_Channel" + i.ToString()),
@@ -1194,9 +1203,9 @@ namespace TKControlLibrary.TKConfigControl
             StreamReader filea = new StreamReader(TKStart.exe_path
                 + "\\Configure\\TKMHeaderFiles\\"
                 + tKApplication.ApplicationHeaderFileName, Encoding.GetEncoding("gb2312"));
-            // OpenOrCreate does not truncate the file. Callers always delete the temp file after
-            // use, so a longer leftover file cannot leave trailing bytes behind.
-            FileStream fileb = new FileStream(filept, FileMode.OpenOrCreate);
+            // Create truncates a temp file left over from an earlier run, so none of its bytes
+            // stay behind.
+            FileStream fileb = new FileStream(filept, FileMode.Create);
             StreamWriter filec = new StreamWriter(fileb, Encoding.GetEncoding("gb2312"));
             try
             {
@@ -1402,7 +1411,7 @@ namespace TKControlLibrary.TKConfigControl
             }
             SBCreate.Append("#define  " + TKStart.now_fsc.sliderSettingControl1.TK_Slider_poles_setting.Name + "  "
                 + TKStart.now_fsc.sliderSettingControl1.TK_Slider_poles_setting.Text);
-            SBCreate.Append("          /*" + sliders[1].Comment + "*/" + "\n");
+            SBCreate.Append("          /*" + sliders[2].Comment + "*/" + "\n");
             SBCreate.Append("\n");
             for (int i = 0; i < Convert.ToInt32(TKStart.now_fsc.sliderSettingControl1.TK_Slider_Levels.SelectedItem); i++)
             {

@@ -48,12 +48,12 @@ namespace TKControlLibrary.TKConfigControl
         }
 
         /// <summary>
-        /// Each segment takes 11 units (width 10 plus margins of 1 and 1), e.g. a width of 230
-        /// gives 20 segments.
+        /// Each segment takes 12 units (width 10 plus margins of 1 and 1), e.g. a width of 230
+        /// gives 19 segments.
         /// </summary>
         private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            int count = (int)this.Width / 11;
+            int count = (int)this.Width / 12;
             while (WrapPanel1.Children.Count > count)
             {
                 WrapPanel1.Children.RemoveAt(WrapPanel1.Children.Count - 1);

@@ -127,7 +127,7 @@ namespace TKControlLibrary.TKDebugControl
         /// This throws when nothing is selected (SelectedIndex -1), for example when no ports were
         /// found.
         /// </summary>
-        public string PortName { get { return cb_name.Items[cb_name.SelectedIndex].ToString(); } }
+        public string PortName { get { return ((AvailableCom)cb_name.Items[cb_name.SelectedIndex]).Com; } }
         /// <summary>
         /// The combo box is filled from SupportBaudRate in the same order, so the selected index
         /// points into that array.
@@ -150,9 +150,11 @@ namespace TKControlLibrary.TKDebugControl
             // 可用端口
             if (cb_name.Items.Count>0)
             {
-                if (cb_name.Items.Contains(comm.PortName))
+                // The items are AvailableCom objects, so the port is found by its Com name.
+                AvailableCom com = cb_name.Items.OfType<AvailableCom>().FirstOrDefault(c => c.Com == comm.PortName);
+                if (com != null)
                 {
-                    cb_name.SelectedIndex = cb_name.Items.IndexOf(comm.PortName);
+                    cb_name.SelectedItem = com;
                 }
                 else
                 {
@@ -422,9 +424,11 @@ namespace TKControlLibrary.TKDebugControl
             //以下两行为监听串口插拔的方法,可以不用管。
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;//监听插拔串口，，需要一个句柄所以需要窗体名称
             // FromVisual returns null while the control is not in a window, and then no
-            // device-change hook is attached.
+            // device-change hook is attached. Loaded fires again each time the control is shown
+            // anew, so the hook is removed before it is added, and the window holds it once.
             if (source != null)
             {
+                source.RemoveHook(DeveiceChanged);
                 source.AddHook(DeveiceChanged);
             }
 

@@ -274,11 +274,12 @@ namespace TKControlLibrary.TKDebugControl
         }
 
         /// <summary>
-        /// Clears the debugger's keyFlag when the window closes.
+        /// Clears the debugger's keyFlag and stops the light timer when the window closes.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             debugger.keyFlag = 0;
+            timer_light.Stop();
         }
 
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)

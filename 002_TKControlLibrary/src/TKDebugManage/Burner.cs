@@ -87,7 +87,8 @@ public class Burner
         {
             int status = -1;
 
-            while (true)
+            // The inner loop ends only when the burner closes its output, and then so does this one.
+            while (!reader.EndOfStream)
             {
                 String str = reader.ReadLine();
                 while (str != null)

@@ -55,13 +55,14 @@ namespace TKControlLibrary.TKDebugManage
 
         private void NumbericTxt_TextChanged3(object sender, TextChangedEventArgs e)
         {
-            // An empty box is ignored, so clearing the field keeps the previous y_rate.
-            // Non-numeric text throws here, since this handler has no try/catch.
-            if (((TextBox)sender).Text.Trim() == "")
+            // An empty box or a number with a decimal point is ignored, so the previous y_rate
+            // stays.
+            int rate;
+            if (!int.TryParse(((TextBox)sender).Text.Trim(), out rate))
             {
                 return;
             }
-            y_rate = Convert.ToInt32(((TextBox)sender).Text.Trim());
+            y_rate = rate;
             // The axis spans half the plot height in each direction, scaled by y_rate. For
             // example, y_base 1000, y_pix 170 and y_rate 4 give 1340 and 660.
             label_YMax.Content = (y_base + y_pix / 2 * y_rate).ToString();
@@ -70,11 +71,12 @@ namespace TKControlLibrary.TKDebugManage
 
         private void NumbericTxt_TextChanged2(object sender, TextChangedEventArgs e)
         {
-            if (((TextBox)sender).Text.Trim() == "")
+            int rate;
+            if (!int.TryParse(((TextBox)sender).Text.Trim(), out rate))
             {
                 return;
             }
-            x_rate = Convert.ToInt32(((TextBox)sender).Text.Trim());
+            x_rate = rate;
         }
 
         private void NumbericTxt_TextChanged1(object sender, TextChangedEventArgs e)
@@ -98,22 +100,23 @@ namespace TKControlLibrary.TKDebugManage
 
         private void NumbericTxt_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (((TextBox)sender).Text.Trim() == "")
+            int new_channel;
+            if (!int.TryParse(((TextBox)sender).Text.Trim(), out new_channel))
             {
                 return;
             }
             // When the number is outside the loaded data the index throws, and the catch leaves
-            // the centre value as it was.
-            channel = Convert.ToInt32(((TextBox)sender).Text.Trim());
+            // the channel and the centre value as they were.
             try
             {
                 // Takes only the first (oldest) queued sample of the new channel as the centre
                 // value, then stops.
-                foreach (int v in sampling_data[channel])
+                foreach (int v in sampling_data[new_channel])
                 {
                     label_YMedium.numbericTxt.Text = v.ToString();
                     break;
                 }
+                channel = new_channel;
             }
             catch { }
         }

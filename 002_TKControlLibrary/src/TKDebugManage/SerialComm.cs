@@ -74,8 +74,9 @@ namespace TKControlLibrary.TKDebugManage
         }
 
         /// <summary>
-        /// Takes whatever the driver holds and appends it at write_ptr. Space is reclaimed only
-        /// when a fetch drains the buffer and both pointers return to 0.
+        /// Takes whatever the driver holds and appends it at write_ptr. When it does not fit behind
+        /// write_ptr, the unfetched bytes are first moved to the start of the buffer, and at most
+        /// the free space is read; the rest stays in the driver.
         /// </summary>
         private void PortDataRecieved(Object sender, SerialDataReceivedEventArgs e)
         {
@@ -84,7 +85,13 @@ namespace TKControlLibrary.TKDebugManage
                 int bytesRecieve = m_port.BytesToRead;
                 lock (this.read_buffer)
                 {
-                    bytesRecieve = m_port.Read(this.read_buffer, write_ptr, bytesRecieve);
+                    if (this.write_ptr + bytesRecieve > this.read_buffer.Length)
+                    {
+                        System.Array.Copy(this.read_buffer, read_ptr, this.read_buffer, 0, this.ReadBufferCount);
+                        this.write_ptr = this.ReadBufferCount;
+                        this.read_ptr = 0;
+                    }
+                    bytesRecieve = m_port.Read(this.read_buffer, write_ptr, Math.Min(bytesRecieve, this.read_buffer.Length - write_ptr));
                     this.write_ptr += bytesRecieve;//直接从数据到达位置写入
                 }
             }
@@ -306,9 +313,12 @@ namespace TKControlLibrary.TKDebugManage
         /// </summary>
         public void ClearRecievedData()
         {
-            this.read_ptr = 0;//读取数据起点
-            this.write_ptr = 0;//写数据起点
-            this.m_port.DiscardInBuffer();
+            lock (this.read_buffer)
+            {
+                this.read_ptr = 0;//读取数据起点
+                this.write_ptr = 0;//写数据起点
+                this.m_port.DiscardInBuffer();
+            }
         }
 
         private void ReadPortThread()

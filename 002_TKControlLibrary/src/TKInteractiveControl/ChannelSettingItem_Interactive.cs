@@ -85,10 +85,9 @@ namespace TKControlLibrary.TKInteractiveControl
             else
                 ItemDict.my_dict.Add(tb_threshold.Name,tb_threshold.Text);
 
-            // Substring(0, 10) throws if the name is shorter than 10 characters. For a name like
-            // "TK_Channel3", the suffix 3 becomes the channelToThreshold key. Text that doesn't
-            // parse is stored as 0.
-            if (lb_name.Content.ToString().Substring(0, 10) == "TK_Channel")
+            // For a name like "TK_Channel3", the suffix 3 becomes the channelToThreshold key.
+            // Other names are not stored. Text that doesn't parse is stored as 0.
+            if (lb_name.Content.ToString().StartsWith("TK_Channel", StringComparison.Ordinal))
             {
                 int value; int.TryParse(tb_threshold.Text, out value);
                 SelfAdaptionDebug.GetInstance().channelToThreshold[int.Parse(lb_name.Content.ToString().Substring(10))] = value;

@@ -72,6 +72,7 @@ namespace TKControlLibrary.TKInteractiveControl
                 foreach(Process process_item in process_array)
                 {
                     process_item.Kill();
+                    process_item.Dispose();
                 }
                 main.OutputMsg("下载固件超时");
                 timer.Stop();

@@ -394,6 +394,7 @@ namespace TKControlLibrary.TKInteractiveControl
                     // truncates at both steps.
                     threshold = sum / StabilizationPress_list.Count / 2;//稳定按压值
 
+                    bool is_selected = false;
                     Channel_WrapPanel.Dispatcher.Invoke(() => {
                         foreach (InteractiveChannelControl interactiveChannelControl in Channel_WrapPanel.Children)
                         {
@@ -404,13 +405,18 @@ namespace TKControlLibrary.TKInteractiveControl
                                     interactiveChannelControl.SetThreshold("已完成");
                                     interactiveChannelControl.now_image = InteractiveChannelControl.imagestate.success;
                                     interactiveChannelControl.Setimage();
+                                    is_selected = true;
                                 }
                             }
                         }
                     });                  
                     // Thresholds are stored by list position, matching how the config commands and
-                    // the header read them back.
-                    selfAdaptionDebugThree.channelToThreshold[chenel_no] = threshold;
+                    // the header read them back. A channel that has already succeeded keeps its
+                    // threshold.
+                    if (is_selected)
+                    {
+                        selfAdaptionDebugThree.channelToThreshold[chenel_no] = threshold;
+                    }
                     return true;
 
                 }
@@ -481,7 +487,7 @@ namespace TKControlLibrary.TKInteractiveControl
                     report.AddMessage(ReportMessage.MessageType.Stable1, i, mvalue);
                 }
                 // A channel with no samples adds nothing to the list. The list then becomes
-                // shorter than Channels, and the positional lookups later on no longer line up.
+                // shorter than Channels, and the result below is false.
                 if (chanelValue[i].FilterCount != 0)
                 {
                     filterWithoutPress = chanelValue[i].FilterSum / chanelValue[i].FilterCount;//stable
@@ -495,9 +501,9 @@ namespace TKControlLibrary.TKInteractiveControl
                 }
             }
 
-            // The result is always true, even when no reply arrived; the failure branch in the
-            // caller is never reached.
-            return true;
+            // Every configured channel needs its idle average, because later lookups index the
+            // list by position.
+            return filterWithoutPress_list.Count == selfAdaptionDebugThree.Channels.Count;
         }
         //获取静态值
         private bool getFilterOneSecondsPress(out int chenel_no, out int TK_ButtonKey_no, out int base_value)
@@ -506,6 +512,10 @@ namespace TKControlLibrary.TKInteractiveControl
             chenel_no = 0;
             TK_ButtonKey_no = 0;
             base_value = 0;
+            // A retry after a failed detection starts from empty lists, so its indices line up
+            // with Channels again.
+            filterWithPress_list.Clear();
+            filterdifference_list.Clear();
             ChanelValueModule[] chanelValue = new ChanelValueModule[selfAdaptionDebugThree.Channels.Count];
             for (int i = 0; i < selfAdaptionDebugThree.Channels.Count; i++)
             {
@@ -593,10 +603,9 @@ namespace TKControlLibrary.TKInteractiveControl
                 byte[] data1 = new byte[0];
                 if (selfAdaptionDebugThree.Debugger.SendCommand(0x5B, out data1))
                 {
-                    // Channel is passed in as a list position but is used here as a reply offset.
-                    // The two only agree when the configured channels are 0, 1, 2 and so on in
-                    // order.
-                    int readValue = (data1[Channel * 2] << 8) + data1[Channel * 2 + 1];
+                    // Channel is a list position; the reply holds each chip channel's reading at
+                    // twice its chip channel number, as in getFilterOneSecondsPress.
+                    int readValue = (data1[selfAdaptionDebugThree.Channels[Channel] * 2] << 8) + data1[selfAdaptionDebugThree.Channels[Channel] * 2 + 1];
                     int differenceValue= readValue - base_value;
                     // A rise of 30 or less means the finger has lifted, so the whole 3-second
                     // collection is given up at once.
@@ -616,14 +625,14 @@ namespace TKControlLibrary.TKInteractiveControl
                             // A neighbour whose rise exceeds 15 percent of the pressed channel's
                             // rise is logged as crosstalk. differenceValue is above 30 here, so
                             // the division cannot be by zero.
-                            if (((float)(data1[i * 2] << 8) + data1[i * 2 + 1] - filterWithoutPress_list[i]) / differenceValue > 0.15)
+                            if (((float)(data1[selfAdaptionDebugThree.Channels[i] * 2] << 8) + data1[selfAdaptionDebugThree.Channels[i] * 2 + 1] - filterWithoutPress_list[i]) / differenceValue > 0.15)
                             {
                                 report.AddMessage(ReportMessage.MessageType.Neighbour, Channel,i);
                             }
                         }
                     }
                         
-                    int temp = (data1[Channel * 2] << 8) + data1[Channel * 2 + 1];//stable
+                    int temp = readValue;//stable
                     if (capacity < temp)
                     {
                         capacity = temp;
