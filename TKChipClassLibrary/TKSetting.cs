@@ -58,10 +58,9 @@ namespace TKChipClassLibrary
             bool.TryParse((tKSetting as XmlElement).GetAttribute("isVisuable"), out settingVisuable);//控制Setting是否可见
 
             IsSettingVisuable = settingVisuable;
-            XmlNodeList TKSettingsList = tKSetting.ChildNodes;
             // Assumes the first child node holds the name; the factory reads the same node to
             // choose the subclass. A node with no children throws here.
-            TKSettingName = TKSettingsList[0].InnerText.ToString();//获取按键Setting的名称
+            TKSettingName = tKSetting.ChildNodes[0].InnerText;//获取按键Setting的名称
         }
         /// <summary>
         /// 将xml节点中的配置项添加到对应的列表中
@@ -78,7 +77,7 @@ namespace TKChipClassLibrary
             {
                 //每个TKSettingItem
                 TKSettingItem settingItemModel = new TKSettingItem();
-                settingItemModel.TKSettingItemName = settingItem.Name.ToString();//TKSettingItem的名字，TOUCHKEY0_ARGUMENT_GUAD
+                settingItemModel.TKSettingItemName = settingItem.Name;//TKSettingItem的名字，TOUCHKEY0_ARGUMENT_GUAD
                 foreach (XmlNode attribute in settingItem.Attributes)
                 {
                     // Attributes are applied in document order; an unknown name is ignored and a

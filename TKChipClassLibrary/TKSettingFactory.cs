@@ -11,7 +11,7 @@ namespace TKChipClassLibrary
     {
         public static TKSetting CreatTKSetting(XmlNode tKSetting)
         {
-            String SettingType = tKSetting.ChildNodes[0].InnerText.ToString();
+            String SettingType = tKSetting.ChildNodes[0].InnerText;
             switch (SettingType)
             {
                 case "按键设置": return new TKButtonSetting(tKSetting);
