@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace TKControlLibrary.TKConfigControl
 {
     /// <summary>
-    /// IOSettingControl.xaml 的交互逻辑
+    /// IoSettingControl.xaml 的交互逻辑
     /// </summary>
     public partial class IoSettingControl : UserControl
     {
