@@ -207,7 +207,7 @@ namespace TKControlLibrary.TKConfigControl
 
         private void Text_box_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string match = (sender as System.Windows.Controls.TextBox).Text.ToString().Trim();
+            string match = (sender as System.Windows.Controls.TextBox).Text.Trim();
             SetVisibility(match);
             EnsureSelectItem();
         }

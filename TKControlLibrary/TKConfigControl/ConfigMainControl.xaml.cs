@@ -339,12 +339,12 @@ namespace TKControlLibrary.TKConfigControl
                     }
 
                     WindowHelper.CopyDirectory(samplePath, folderpath, true);
-                    // CopyDirectory sets dirInc32 when the template has an include folder. The
+                    // CopyDirectory sets dirInc when the template has an include folder. The
                     // header goes there, and otherwise it goes to the project root. The value is
                     // reset afterwards, so the next run starts empty.
-                    if (WindowHelper.dirInc32 != "")
+                    if (WindowHelper.dirInc != "")
                     {
-                        File.Copy(fileh, System.IO.Path.Combine(WindowHelper.dirInc32, "tkm_config.h"), true);
+                        File.Copy(fileh, System.IO.Path.Combine(WindowHelper.dirInc, "tkm_config.h"), true);
                         File.Delete(fileh);
                     }
                     else
@@ -352,7 +352,7 @@ namespace TKControlLibrary.TKConfigControl
                         File.Copy(fileh, System.IO.Path.Combine(folderpath, "tkm_config.h"), true);
                         File.Delete(fileh);
                     }
-                    WindowHelper.dirInc32 = "";
+                    WindowHelper.dirInc = "";
 
                     MessageBox.Show(String.Format("iDesigner项目已经生成在{0}", folderpath));
                     try
@@ -999,7 +999,7 @@ namespace TKControlLibrary.TKConfigControl
                                     }
                                     for (int i = 0; i < Convert.ToInt32(TKStart.now_fsc.wheelSettingControl1.TK_Wheel_Levels.SelectedItem); i++)
                                     {
-                                        foreach (SliderSettingItem wp in TKStart.now_fsc.wheelSettingControl1.Whell_Wrapanel.Children)
+                                        foreach (SliderSettingItem wp in TKStart.now_fsc.wheelSettingControl1.Wheel_WrapPanel.Children)
                                         {
                                             if (wp.name == "TK_Wheel_level" + i.ToString())
                                             {
@@ -1110,7 +1110,7 @@ namespace TKControlLibrary.TKConfigControl
                                     }
                                     for (int i = 0; i < Convert.ToInt32(TKStart.now_fsc.matrixColumnSetting1.TK_Matrix_Column_NUM.SelectedItem); i++)
                                     {
-                                        foreach (SliderSettingItem wp in TKStart.now_fsc.matrixColumnSetting1.MatrixColumes_WarPanel.Children)
+                                        foreach (SliderSettingItem wp in TKStart.now_fsc.matrixColumnSetting1.MatrixColumes_WrapPanel.Children)
                                         {
                                             if (wp.name == "TK_Matrix_Column" + i.ToString())
                                             {
@@ -1278,7 +1278,7 @@ namespace TKControlLibrary.TKConfigControl
 
         private string createButtonSetting()
         {
-            StringBuilder SBCreate = new StringBuilder() { };
+            StringBuilder SBCreate = new StringBuilder();
             List<TKSettingItem> channels = (tKApplication.TKSettings[0] as TKButtonSetting).Buttons;
 
             SBCreate.Append("#define  TK_NUM  " + ((int)TKStart.now_fsc.touch_setting.cb_count.SelectedItem).ToString());
@@ -1889,7 +1889,6 @@ namespace TKControlLibrary.TKConfigControl
         /// </summary>
         private void ShowTab(DependencyObject control)
         {
-            control.GetType().ToString();
             //如果获取的是网格，有可能是tabitem里面直接return，也有可能是grid里面return
             if (control.GetType().ToString() == "System.Windows.Controls.Grid")
             {

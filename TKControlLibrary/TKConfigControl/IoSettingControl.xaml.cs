@@ -36,7 +36,7 @@ namespace TKControlLibrary.TKConfigControl
             this.max_count = max_count;
             for (var count = 1; count <= max_count; count++)
             {
-                TK_IOoutput_NUM.Items.Add((int)count);
+                TK_IOoutput_NUM.Items.Add(count);
             }
             current_count = default_count;
             // Index is count minus one: a default of 3 selects index 2, the item 3.

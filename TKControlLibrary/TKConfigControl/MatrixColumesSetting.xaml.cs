@@ -47,27 +47,27 @@ namespace TKControlLibrary.TKConfigControl
         }
         private void RedrawItems()
         {
-            if (MatrixColumes_WarPanel.Children.Count > current_count)
+            if (MatrixColumes_WrapPanel.Children.Count > current_count)
             {
-                while (MatrixColumes_WarPanel.Children.Count > current_count)
+                while (MatrixColumes_WrapPanel.Children.Count > current_count)
                 {
-                    MatrixColumes_WarPanel.Children.RemoveAt(MatrixColumes_WarPanel.Children.Count - 1);
+                    MatrixColumes_WrapPanel.Children.RemoveAt(MatrixColumes_WrapPanel.Children.Count - 1);
                 }
             }
-            else if (MatrixColumes_WarPanel.Children.Count < current_count)
+            else if (MatrixColumes_WrapPanel.Children.Count < current_count)
             {
-                while (MatrixColumes_WarPanel.Children.Count < current_count)
+                while (MatrixColumes_WrapPanel.Children.Count < current_count)
                 {
-                    var cur_idx = MatrixColumes_WarPanel.Children.Count;
-                    string _name = this.prefix + MatrixColumes_WarPanel.Children.Count.ToString();
+                    var cur_idx = MatrixColumes_WrapPanel.Children.Count;
+                    string _name = this.prefix + MatrixColumes_WrapPanel.Children.Count.ToString();
                     // Each row also gets its own slider name, e.g. slider "TK_Ch" and row 2 give
                     // "TK_Ch2".
-                    string slider_prefix = this.slider + MatrixColumes_WarPanel.Children.Count.ToString();
+                    string slider_prefix = this.slider + MatrixColumes_WrapPanel.Children.Count.ToString();
                     // Row i defaults to port i, clamped to the last port.
-                    int defval = MatrixColumes_WarPanel.Children.Count <ports.Length ? MatrixColumes_WarPanel.Children.Count : ports.Length - 1;
+                    int defval = MatrixColumes_WrapPanel.Children.Count <ports.Length ? MatrixColumes_WrapPanel.Children.Count : ports.Length - 1;
                     SliderSettingItem setting_item = new SliderSettingItem();
                     setting_item.Init(_name, ports, defval, slider_prefix, cur_idx);
-                    MatrixColumes_WarPanel.Children.Add(setting_item);
+                    MatrixColumes_WrapPanel.Children.Add(setting_item);
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace TKControlLibrary.TKConfigControl
                 for (var count = TK_Matrix_Column_NUM.Items.Count + 1;count <= max_line; count++)
                 {
 
-                    TK_Matrix_Column_NUM.Items.Add((int)count);
+                    TK_Matrix_Column_NUM.Items.Add(count);
                 }
 
             }
@@ -101,9 +101,9 @@ namespace TKControlLibrary.TKConfigControl
             }
             // Existing rows get the new port list before the reselection below, which may add rows
             // using the same list.
-            if (MatrixColumes_WarPanel.Children.Count != 0)
+            if (MatrixColumes_WrapPanel.Children.Count != 0)
             {
-                foreach (SliderSettingItem line in MatrixColumes_WarPanel.Children)
+                foreach (SliderSettingItem line in MatrixColumes_WrapPanel.Children)
                 {
                     line.InitPorts(ports);
                 }

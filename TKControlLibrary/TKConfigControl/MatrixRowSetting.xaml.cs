@@ -87,7 +87,7 @@ namespace TKControlLibrary.TKConfigControl
                 for (var count = TK_Matrix_Row_NUM.Items.Count+1; count <= max_line; count++)
                 {
 
-                    TK_Matrix_Row_NUM.Items.Add((int)count);
+                    TK_Matrix_Row_NUM.Items.Add(count);
                 }
 
             }

@@ -70,9 +70,9 @@ namespace TKControlLibrary.TKConfigControl
                 var settingItemPanel = new SettingItemPanel(tKSettingItem);
                 this.otherSettingControlFlowLayoutPanel.Children.Add(settingItemPanel);
                 var nameAndControl = settingItemPanel.NameAndControl(tKSettingItem);
-                NameToInputControl.Add(tKSettingItem.TKSettingItemName, new Tuple<string, Control>(nameAndControl.Item1, nameAndControl.Item2));
+                NameToInputControl.Add(tKSettingItem.TKSettingItemName, nameAndControl);
                 var nameAndTextBoxRange = settingItemPanel.NameAndTextBoxRange(tKSettingItem);
-                NameToTextBoxRange.Add(tKSettingItem.TKSettingItemName, new Tuple<int, int>(nameAndTextBoxRange.Item1, nameAndTextBoxRange.Item2));
+                NameToTextBoxRange.Add(tKSettingItem.TKSettingItemName, nameAndTextBoxRange);
                 NameToComment.Add(tKSettingItem.TKSettingItemName, tKSettingItem.Comment);
             }
         }

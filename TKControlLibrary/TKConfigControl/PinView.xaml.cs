@@ -155,19 +155,19 @@ namespace TKControlLibrary.TKConfigControl
         }
 
         /// <summary>
-        /// The first parameter is the channel name to find and the third is the value to store,
-        /// despite its name. Only the first channel whose name matches is changed; with no match
-        /// nothing changes, but the tile label is still refreshed.
+        /// channelName is the channel to find and pinName the pin it is set to. Only the first
+        /// channel whose name matches is changed; with no match nothing changes, but the tile
+        /// label is still refreshed.
         /// </summary>
-        public void SetChByCheckBox(string str, PinView pinView, string cb_channel_name)
+        public void SetChByCheckBox(string channelName, PinView pinView, string pinName)
         {
             if (TKStart.startup == TKStart.SelectForm.Setting)
             {
                 foreach (ChannelSettingItem item in TKStart.now_fsc.touch_setting.Channel_WrapPanel.Children)
                 {
-                    if (item.lb_name.Content.ToString() == str)
+                    if (item.lb_name.Content.ToString() == channelName)
                     {
-                        item.cb_channel.SelectedItem = cb_channel_name;
+                        item.cb_channel.SelectedItem = pinName;
                         break;
                     }
                 }
@@ -179,9 +179,9 @@ namespace TKControlLibrary.TKConfigControl
             {
                 foreach (TKInteractiveControl.ChannelSettingItem_Interactive item in TKInteractive.stepTwoform_channelSetControl.Channel_WrapPanel.Children)
                 {
-                    if (item.lb_name.Content.ToString() == str)
+                    if (item.lb_name.Content.ToString() == channelName)
                     {
-                        item.cb_channel.SelectedItem = cb_channel_name;
+                        item.cb_channel.SelectedItem = pinName;
                         break;
                     }
                 }

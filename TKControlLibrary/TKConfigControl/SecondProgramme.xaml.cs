@@ -26,7 +26,7 @@ namespace TKControlLibrary.TKConfigControl
         public SecondProgramme()
         {
             InitializeComponent();
-            TK_MODE2.Items.Add("ON"); ;
+            TK_MODE2.Items.Add("ON");
             TK_MODE2.Items.Add("OFF");
         }
 
@@ -115,14 +115,13 @@ namespace TKControlLibrary.TKConfigControl
                     // Row i defaults to port i; rows beyond the port list all default to the last
                     // port, e.g. 3 ports and row 5 gives index 2.
                     int selecedIndex = this.Second_WrapPanel.Children.Count < this.ports.Length ? this.Second_WrapPanel.Children.Count : this.ports.Length - 1;
-                    // This local hides the Threshold property; the property is passed as the value
-                    // and this string as the row key.
-                    string Threshold = "TKMODE2_Threshold_Channel" + this.Second_WrapPanel.Children.Count.ToString();
+                    // The Threshold property is passed as the value and this name as the row key.
+                    string thresholdName = "TKMODE2_Threshold_Channel" + this.Second_WrapPanel.Children.Count.ToString();
 
                     var channelItem = new ChannelSettingItem();
 
                     channelItem.Name = item;
-                    channelItem.Init(item, this.ports, selecedIndex, this.Threshold, MinValue, MaxValue, Threshold,count);
+                    channelItem.Init(item, this.ports, selecedIndex, this.Threshold, MinValue, MaxValue, thresholdName,count);
 
                     this.Second_WrapPanel.Children.Add(channelItem);
                 }
@@ -162,7 +161,7 @@ namespace TKControlLibrary.TKConfigControl
             // equals _current_count - 1.
             if (this.tkmode2_num_combobox.Items.Count < this.current_count)
             {
-                this.current_count = _current_count - 1  ; ;
+                this.current_count = _current_count - 1;
                 this.tkmode2_num_combobox.SelectedIndex = this.current_count;
             }
             else
@@ -205,7 +204,7 @@ namespace TKControlLibrary.TKConfigControl
                 foreach (ChannelSettingItem item in this.Second_WrapPanel.Children)
                 {
 
-                   item.SetThreshold(Convert.ToInt32(160));
+                   item.SetThreshold(160);
                 }
             }
         }

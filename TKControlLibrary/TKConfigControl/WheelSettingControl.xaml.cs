@@ -51,24 +51,24 @@ namespace TKControlLibrary.TKConfigControl
         {
 
 
-            if (this.Whell_Wrapanel.Children.Count > this.current_count)
+            if (this.Wheel_WrapPanel.Children.Count > this.current_count)
             {
-                while (this.Whell_Wrapanel.Children.Count > this.current_count)
+                while (this.Wheel_WrapPanel.Children.Count > this.current_count)
                 {
-                    this.Whell_Wrapanel.Children.RemoveAt(this.Whell_Wrapanel.Children.Count - 1);
+                    this.Wheel_WrapPanel.Children.RemoveAt(this.Wheel_WrapPanel.Children.Count - 1);
                 }
 
             }
-            else if (this.Whell_Wrapanel.Children.Count < this.current_count)
+            else if (this.Wheel_WrapPanel.Children.Count < this.current_count)
             {
-                while (this.Whell_Wrapanel.Children.Count < this.current_count)
+                while (this.Wheel_WrapPanel.Children.Count < this.current_count)
                 {
-                    int count = this.Whell_Wrapanel.Children.Count;
-                    var item = prefix + this.Whell_Wrapanel.Children.Count.ToString();
-                    var slider = this.slider + this.Whell_Wrapanel.Children.Count.ToString();
+                    int count = this.Wheel_WrapPanel.Children.Count;
+                    var item = prefix + this.Wheel_WrapPanel.Children.Count.ToString();
+                    var slider = this.slider + this.Wheel_WrapPanel.Children.Count.ToString();
                     // Row i defaults to channel i, or to the last channel once the rows outnumber
                     // the channels.
-                    int selecedIndex = this.Whell_Wrapanel.Children.Count < this.ports.Length ? this.Whell_Wrapanel.Children.Count : this.ports.Length - 1;
+                    int selecedIndex = this.Wheel_WrapPanel.Children.Count < this.ports.Length ? this.Wheel_WrapPanel.Children.Count : this.ports.Length - 1;
                     // Wheel levels reuse the slider row type, so both share the same
                     // label-to-channel map.
                     var channelItem = new SliderSettingItem();
@@ -76,7 +76,7 @@ namespace TKControlLibrary.TKConfigControl
                     channelItem.Name = item;
                     channelItem.Init(item, this.ports, selecedIndex, slider, count);
 
-                    this.Whell_Wrapanel.Children.Add(channelItem);
+                    this.Wheel_WrapPanel.Children.Add(channelItem);
                 }
             }
         }
@@ -106,9 +106,9 @@ namespace TKControlLibrary.TKConfigControl
                 }
             }
             // Existing rows take the new channel list here; the redraw only creates missing rows.
-            if (this.Whell_Wrapanel.Children.Count != 0)
+            if (this.Wheel_WrapPanel.Children.Count != 0)
             {
-                foreach (SliderSettingItem item in this.Whell_Wrapanel.Children)
+                foreach (SliderSettingItem item in this.Wheel_WrapPanel.Children)
                 {
                     item.InitPorts(this.ports);
                 }
@@ -138,7 +138,7 @@ namespace TKControlLibrary.TKConfigControl
                 {
                     for (int i = 0; i < Convert.ToInt32(TK_Wheel_Levels.SelectedItem); i++)
                     {
-                        foreach (SliderSettingItem item in Whell_Wrapanel.Children)
+                        foreach (SliderSettingItem item in Wheel_WrapPanel.Children)
                         {
                             // Matches the fixed "TK_Wheel_level" name regardless of the prefix in
                             // use.

@@ -187,7 +187,7 @@ namespace TKControlLibrary.TKDebugControl
 
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Open_btn_Click(object sender, RoutedEventArgs e)
         {
             if (comm == null)
             {
@@ -256,7 +256,7 @@ namespace TKControlLibrary.TKDebugControl
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Start_btn_Click(object sender, RoutedEventArgs e)
         {
             if (comm == null)
             {
@@ -267,7 +267,7 @@ namespace TKControlLibrary.TKDebugControl
             {
                 // With a null sender this runs the open branch, because Open_btn does not yet read
                 // "关闭"; if opening fails, the code still goes on to check the debugger state.
-                Button_Click(null, null);
+                Open_btn_Click(null, null);
             }
             if (debugger.State == Debugger.DebugState.Stop)
             {
@@ -360,7 +360,7 @@ namespace TKControlLibrary.TKDebugControl
             }
         }
 
-        private void btn_Reflsh_Click(object sender, RoutedEventArgs e)
+        private void btn_Refresh_Click(object sender, RoutedEventArgs e)
         {
             ComboBoxComReset();
         }
@@ -374,11 +374,11 @@ namespace TKControlLibrary.TKDebugControl
                 comm.Close();
             }
            
-            string[] aa = SerialPort.GetPortNames();
+            string[] portNames = SerialPort.GetPortNames();
             ComList.Clear();
-            foreach (string a in aa)
+            foreach (string portName in portNames)
             {
-                ComList.Add(new AvailableCom(a));
+                ComList.Add(new AvailableCom(portName));
             }
             // Items reflects ComList through ItemsSource, so ItemsSource must be bound before this
             // method runs, as debugInit and InteractiveInit do.
@@ -393,20 +393,20 @@ namespace TKControlLibrary.TKDebugControl
         }
 
 
-        private void ControlChange(bool PortOPen)
+        private void ControlChange(bool portOpen)
         {
-            cb_name.IsEnabled = !PortOPen;
-            btn_Reflsh.IsEnabled = !PortOPen;
-            cb_baudrate.IsEnabled = !PortOPen;
-            cb_databit.IsEnabled = !PortOPen;
-            cb_parity.IsEnabled = !PortOPen;
-            cb_stopbits.IsEnabled = !PortOPen;
+            cb_name.IsEnabled = !portOpen;
+            btn_Refresh.IsEnabled = !portOpen;
+            cb_baudrate.IsEnabled = !portOpen;
+            cb_databit.IsEnabled = !portOpen;
+            cb_parity.IsEnabled = !portOpen;
+            cb_stopbits.IsEnabled = !portOpen;
 
-            // Only the open case is set here; the close branch of Button_Click re-enables Open_btn
+            // Only the open case is set here; the close branch of Open_btn_Click re-enables Open_btn
             // itself.
-            if (PortOPen)
+            if (portOpen)
             {
-                Open_btn.IsEnabled = PortOPen;
+                Open_btn.IsEnabled = portOpen;
             }
 
 
@@ -428,8 +428,8 @@ namespace TKControlLibrary.TKDebugControl
             // anew, so the hook is removed before it is added, and the window holds it once.
             if (source != null)
             {
-                source.RemoveHook(DeveiceChanged);
-                source.AddHook(DeveiceChanged);
+                source.RemoveHook(DeviceChanged);
+                source.AddHook(DeviceChanged);
             }
 
         }
@@ -442,7 +442,7 @@ namespace TKControlLibrary.TKDebugControl
         /// handled is never set and IntPtr.Zero is returned, so other hooks on the window still
         /// receive the message.
         /// </summary>
-        private IntPtr DeveiceChanged(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        private IntPtr DeviceChanged(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             //表示LPARAM参数是一个与平台有关的指针
             if (msg == WM_DEVICECHANGE)
@@ -451,30 +451,30 @@ namespace TKControlLibrary.TKDebugControl
                 // open.
                 if (Open_btn.Content.ToString() == "关闭")
                 {
-                    bool InPorts = true;
-                    string[] aa = SerialPort.GetPortNames();
-                    for (int i = 0; i < aa.Length; i++)
+                    bool portRemoved = true;
+                    string[] portNames = SerialPort.GetPortNames();
+                    for (int i = 0; i < portNames.Length; i++)
                     {
-                        // InPorts stays true only when the open port's name is missing from the
+                        // portRemoved stays true only when the open port's name is missing from the
                         // current system port list, meaning the device was unplugged.
-                        if (comm.PortName == aa[i])
+                        if (comm.PortName == portNames[i])
                         {
-                            InPorts = false;
+                            portRemoved = false;
                         }
                     }
-                    if (InPorts)
+                    if (portRemoved)
                     {
                         if (comm != null)
                         {
                             comm.Close();
-                            // The port is closed and replaced before Button_Click runs, so the
+                            // The port is closed and replaced before Open_btn_Click runs, so the
                             // close branch below acts on the new SerialComm object.
                             comm = new SerialComm();
                         }
 
                         // Open_btn still reads "关闭", so this call takes the close branch: it stops
                         // the debugger, detaches the port and resets the buttons.
-                        Button_Click(null, null);
+                        Open_btn_Click(null, null);
                     }
                 }
                 else

@@ -118,22 +118,22 @@ namespace TKControlLibrary.TKDebugControl
             InitializeComponent();
             timer_light.Tick += Timer_light_Tick;
             timer_light.Interval = TimeSpan.FromMilliseconds(5);
-            num_base.numbericTxt.TextChanged += NumbericTxt_TextChanged;
-            num_wheel.numbericTxt.TextChanged += NumbericTxt_TextChanged1;
-            num_slider.numbericTxt.TextChanged += NumbericTxt_TextChanged2;
+            num_base.numbericTxt.TextChanged += Base_TextChanged;
+            num_wheel.numbericTxt.TextChanged += Wheel_TextChanged;
+            num_slider.numbericTxt.TextChanged += Slider_TextChanged;
         }
 
-        private void NumbericTxt_TextChanged2(object sender, TextChangedEventArgs e)
+        private void Slider_TextChanged(object sender, TextChangedEventArgs e)
         {
             progress_slider.Maximum = (int)num_slider.NumericValue;
         }
 
-        private void NumbericTxt_TextChanged1(object sender, TextChangedEventArgs e)
+        private void Wheel_TextChanged(object sender, TextChangedEventArgs e)
         {
             progressWheelControl.current_max = (int)num_wheel.NumericValue;
         }
 
-        private void NumbericTxt_TextChanged(object sender, TextChangedEventArgs e)
+        private void Base_TextChanged(object sender, TextChangedEventArgs e)
         {
             progressWheelControl.Basic = (int)num_base.NumericValue;
         }
@@ -205,7 +205,7 @@ namespace TKControlLibrary.TKDebugControl
             label_matrix.Content = "矩阵：" + debugger.KeyMatrixValue.ToString();
         }
 
-        int light_state = new int();
+        int light_state = 0;
         /// <summary>
         /// Each bit of KeyPressData is one channel, with bit 0 as channel 0. XOR with the previous
         /// state leaves only the channels that changed, so only those images are reloaded. For

@@ -56,7 +56,7 @@ namespace TKControlLibrary.TKDebugControl
             {
                 current_value = value;
                 round_panel.Children.Clear();
-                Draw(); ;
+                Draw();
             }
         }
         /// <summary>

@@ -99,8 +99,8 @@ public class Burner
                         switch (status)
                         {
                             case -1://选择设备
-                                writer.WriteLine(string.Format("-d"));
-                                LogWrite(string.Format("写：-d"));
+                                writer.WriteLine("-d");
+                                LogWrite("写：-d");
                                 break;
                             case 0://选择芯片
                                 writer.WriteLine(string.Format("-s;{0};{1}", device_name, chip_name));

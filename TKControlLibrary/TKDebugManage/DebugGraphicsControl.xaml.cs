@@ -47,13 +47,13 @@ namespace TKControlLibrary.TKDebugManage
         {
             InitializeComponent();
             label_YMedium.numbericTxt.Text = y_base.ToString();
-            numeric_channel.numbericTxt.TextChanged += NumbericTxt_TextChanged;
-            label_YMedium.numbericTxt.TextChanged += NumbericTxt_TextChanged1;
-            numeric_XRate.numbericTxt.TextChanged += NumbericTxt_TextChanged2;
-            numeric_YRate.numbericTxt.TextChanged += NumbericTxt_TextChanged3;
+            numeric_channel.numbericTxt.TextChanged += Channel_TextChanged;
+            label_YMedium.numbericTxt.TextChanged += YMedium_TextChanged;
+            numeric_XRate.numbericTxt.TextChanged += XRate_TextChanged;
+            numeric_YRate.numbericTxt.TextChanged += YRate_TextChanged;
         }
 
-        private void NumbericTxt_TextChanged3(object sender, TextChangedEventArgs e)
+        private void YRate_TextChanged(object sender, TextChangedEventArgs e)
         {
             // An empty box or a number with a decimal point is ignored, so the previous y_rate
             // stays.
@@ -69,7 +69,7 @@ namespace TKControlLibrary.TKDebugManage
             label_YMin.Content = (y_base - y_pix / 2 * y_rate).ToString();
         }
 
-        private void NumbericTxt_TextChanged2(object sender, TextChangedEventArgs e)
+        private void XRate_TextChanged(object sender, TextChangedEventArgs e)
         {
             int rate;
             if (!int.TryParse(((TextBox)sender).Text.Trim(), out rate))
@@ -79,7 +79,7 @@ namespace TKControlLibrary.TKDebugManage
             x_rate = rate;
         }
 
-        private void NumbericTxt_TextChanged1(object sender, TextChangedEventArgs e)
+        private void YMedium_TextChanged(object sender, TextChangedEventArgs e)
         {
             try
             {
@@ -98,7 +98,7 @@ namespace TKControlLibrary.TKDebugManage
             }
         }
 
-        private void NumbericTxt_TextChanged(object sender, TextChangedEventArgs e)
+        private void Channel_TextChanged(object sender, TextChangedEventArgs e)
         {
             int new_channel;
             if (!int.TryParse(((TextBox)sender).Text.Trim(), out new_channel))
@@ -211,13 +211,13 @@ namespace TKControlLibrary.TKDebugManage
                 startPt = new Point(0, ((y_base + y_size) / y_rate) + top_gap);
                 endPt = new Point((int)this.panel_paint.ActualWidth - 20, ((y_base + y_size) / y_rate) + top_gap);
                 DrawLineBase(geometryGroup, startPt, endPt);
-                this.la.Content = 0;
-                this.la.Margin = new Thickness(182, ((y_base + y_size) / y_rate) - 2, 0, 0);
-                this.la.Visibility = System.Windows.Visibility.Visible;
+                this.label_zero.Content = 0;
+                this.label_zero.Margin = new Thickness(182, ((y_base + y_size) / y_rate) - 2, 0, 0);
+                this.label_zero.Visibility = System.Windows.Visibility.Visible;
             }
             else
             {
-                this.la.Visibility = System.Windows.Visibility.Collapsed;
+                this.label_zero.Visibility = System.Windows.Visibility.Collapsed;
             }
 
             //绘制最顶行横线

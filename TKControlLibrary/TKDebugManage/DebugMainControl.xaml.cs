@@ -38,9 +38,9 @@ namespace TKControlLibrary.TKDebugManage
             InitializeComponent();
             cb_paint_count.ItemsSource = cb_paint_list;
 
-           numeric_read_tick.numbericTxt.TextChanged += NumbericTxt_TextChanged;
+           numeric_read_tick.numbericTxt.TextChanged += ReadTick_TextChanged;
           numeric_read_tick.numbericTxt.PreviewKeyDown += TKStart.TK_d_Input_KeyPress;
-          numeric_refresh_tick.numbericTxt.TextChanged += NumbericTxt_TextChanged1;
+          numeric_refresh_tick.numbericTxt.TextChanged += RefreshTick_TextChanged;
           
           numeric_refresh_tick.numbericTxt.PreviewKeyDown += TKStart.TK_d_Input_KeyPress;
             InitDebugPanel();
@@ -116,7 +116,7 @@ namespace TKControlLibrary.TKDebugManage
             }
         }
      
-        private void NumbericTxt_TextChanged1(object sender, TextChangedEventArgs e)
+        private void RefreshTick_TextChanged(object sender, TextChangedEventArgs e)
         {
             
             // An empty box or "0" leaves the refresh interval unchanged, so the timer never gets a
@@ -135,7 +135,7 @@ namespace TKControlLibrary.TKDebugManage
             timer_paint.Interval = TimeSpan.FromMilliseconds(Convert.ToInt32(((TextBox)sender).Text.Trim()));
 
         }
-        private void NumbericTxt_TextChanged(object sender, TextChangedEventArgs e)
+        private void ReadTick_TextChanged(object sender, TextChangedEventArgs e)
         {
 
             

@@ -19,7 +19,7 @@ namespace TKControlLibrary.TKDebugManage
         /// <summary>
         /// 每一帧的帧头 'R'
         /// </summary>
-        private const byte FRAME_HEAD = 0x52;
+        public const byte FRAME_HEAD = 0x52;
         /// <summary>
         /// 读取芯片通道数，回复1字节通道数 'V'
         /// </summary>
@@ -43,7 +43,7 @@ namespace TKControlLibrary.TKDebugManage
         /// <summary>
         /// 读取滤波数据，每通道2字节高位在前 '['
         /// </summary>
-        private const byte CMD_FILTER = 0x5B;
+        public const byte CMD_FILTER = 0x5B;
 
         /// <summary>
         /// 等待一帧回复中每一部分的超时(ms)

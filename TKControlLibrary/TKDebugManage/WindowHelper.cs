@@ -30,13 +30,13 @@ namespace TKControlLibrary.TKDebugManage
 
         private const int GWL_STYLE = -16;
         private const int WS_SYSMENU = 0x00080000;
-        private const int GWL_EXSTYPE = -20;
+        private const int GWL_EXSTYLE = -20;
         private const int WS_EX_DLGMODALFRAME = 0x0001;
         private const int SWP_NOSIZE = 0x0001;
         private const int SWP_NOMOVE = 0x0002;
         private const int SWP_NOZORDER = 0x0004;
         private const int SWP_FRAMECHANGED = 0x0020;
-        private const uint WM_SECTION = 0x0080;
+        private const uint WM_SETICON = 0x0080;
 
         /// <summary>
         /// 移除WPF窗口的ICON图标
@@ -47,9 +47,9 @@ namespace TKControlLibrary.TKDebugManage
             // The handle is IntPtr.Zero until the window's source is initialized, so call this
             // from SourceInitialized or later.
             IntPtr hwnd = new WindowInteropHelper(window).Handle;
-            int extendedStyle = GetWindowLong(hwnd, GWL_EXSTYPE);
+            int extendedStyle = GetWindowLong(hwnd, GWL_EXSTYLE);
             // A dialog-modal frame on the extended style makes the caption drawn without the icon.
-            SetWindowLong(hwnd, GWL_EXSTYPE, extendedStyle | WS_EX_DLGMODALFRAME);
+            SetWindowLong(hwnd, GWL_EXSTYLE, extendedStyle | WS_EX_DLGMODALFRAME);
             // The style change takes effect only after SWP_FRAMECHANGED. The other flags keep
             // size, position and Z order unchanged.
             SetWindowPos(hwnd, IntPtr.Zero, 0, 0, 0, 0, SWP_NOZORDER | SWP_NOSIZE | SWP_NOMOVE | SWP_FRAMECHANGED);
@@ -62,10 +62,10 @@ namespace TKControlLibrary.TKDebugManage
         public static void RemoveCloseButton(Window window)
         {
             IntPtr hwnd = new WindowInteropHelper(window).Handle;
-            int extendedStyle = GetWindowLong(hwnd, GWL_STYLE);
+            int style = GetWindowLong(hwnd, GWL_STYLE);
             // Clearing WS_SYSMENU removes the system menu together with its caption buttons, close
             // included.
-            SetWindowLong(hwnd, GWL_STYLE, extendedStyle & (~WS_SYSMENU));
+            SetWindowLong(hwnd, GWL_STYLE, style & (~WS_SYSMENU));
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace TKControlLibrary.TKDebugManage
                     {
                         // Records the target path of a folder named Inc. When several exist, the
                         // last one copied wins.
-                        dirInc32 = currentdir;
+                        dirInc = currentdir;
                     }
                     
                     if (!Directory.Exists(currentdir))
@@ -140,14 +140,14 @@ namespace TKControlLibrary.TKDebugManage
             }
         }
 
-        public static string dirInc32="";
+        public static string dirInc="";
 
         /// <summary>
         /// 查找文件
         /// </summary>
         /// <param name="srcdir"></param>
         /// <returns></returns>
-        public static string CopyDirectory2(string srcdir)
+        public static string FindIncDirectory(string srcdir)
         {
             string[] filenames = Directory.GetFileSystemEntries(srcdir);
 
@@ -155,16 +155,16 @@ namespace TKControlLibrary.TKDebugManage
             {
                 if (file.Substring(file.LastIndexOf("\\") + 1) == "Inc")
                 {
-                    dirInc32 = file;
-                    return dirInc32;
+                    dirInc = file;
+                    return dirInc;
                 }
 
                 if (Directory.Exists(file))
                 {
-                    dirInc32 = CopyDirectory2(file);
+                    dirInc = FindIncDirectory(file);
                 }
             }
-            return dirInc32;
+            return dirInc;
         }
 
         /// <summary>

@@ -160,7 +160,7 @@ namespace TKControlLibrary.TKInteractiveControl
 
         }
 
-        private void btn_btn_burnEntrance_back_Click(object sender, RoutedEventArgs e)
+        private void btn_burnEntrance_back_Click(object sender, RoutedEventArgs e)
         {
             tabCon_One.SelectedIndex = 2;
         }

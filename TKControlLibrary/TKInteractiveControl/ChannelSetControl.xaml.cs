@@ -311,7 +311,7 @@ namespace TKControlLibrary.TKInteractiveControl
 
             config_data = new byte[config_data_length];
 
-            config_data[0] = 82;
+            config_data[0] = Debugger.FRAME_HEAD;
             config_data[1] = 84;
 
             try

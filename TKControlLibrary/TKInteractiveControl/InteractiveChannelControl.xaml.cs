@@ -83,7 +83,7 @@ namespace TKControlLibrary.TKInteractiveControl
         public void SetThreshold(string threshold) 
         {
             // A null threshold throws here.
-            TK_debugging_results.Text = threshold.ToString();
+            TK_debugging_results.Text = threshold;
         }
     }
 }

@@ -44,11 +44,11 @@ namespace TKControlLibrary.TKInteractiveControl
             {
                 channel_lable.Content = str;
             }
-            public void setslider(int str)
+            public void setslider(int value)
             {
                 // The int is assigned to a double property; values outside 1..17 are clamped by
                 // Slider.
-                slider.Value = Convert.ToInt32(str);
+                slider.Value = value;
             }
 
 

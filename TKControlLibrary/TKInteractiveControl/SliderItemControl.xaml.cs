@@ -49,12 +49,12 @@ namespace TKControlLibrary.TKInteractiveControl
         }
 
 
-        public void SetControlEnabled(bool trueAndfalse)
+        public void SetControlEnabled(bool isEnabled)
         {
 
-            this.delicacy.IsEnabled= trueAndfalse;
-            this.SingleChanel_Slider.IsEnabled= trueAndfalse;
-            this.stabilization.IsEnabled= trueAndfalse;
+            this.delicacy.IsEnabled= isEnabled;
+            this.SingleChanel_Slider.IsEnabled= isEnabled;
+            this.stabilization.IsEnabled= isEnabled;
 
         }
     }

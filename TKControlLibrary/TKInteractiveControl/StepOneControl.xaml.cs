@@ -33,12 +33,12 @@ namespace TKControlLibrary.TKInteractiveControl
         {
             BurnOperationWindow bow=new BurnOperationWindow(0);
           
-            bow.interactive_Msg += Bow;
+            bow.interactive_Msg += Bow_interactive_Msg;
             bow.ShowDialog();
             
            
         }
-        public void Bow(string str)
+        public void Bow_interactive_Msg(string str)
         {
             parent.OutputMsg(str);
         }
@@ -47,7 +47,7 @@ namespace TKControlLibrary.TKInteractiveControl
         {
             BurnOperationWindow bow = new BurnOperationWindow(1);
 
-            bow.interactive_Msg += Bow;
+            bow.interactive_Msg += Bow_interactive_Msg;
             bow.ShowDialog();
         }
 
@@ -55,7 +55,7 @@ namespace TKControlLibrary.TKInteractiveControl
         {
             BurnOperationWindow bow = new BurnOperationWindow(2);
 
-            bow.interactive_Msg += Bow;
+            bow.interactive_Msg += Bow_interactive_Msg;
             bow.ShowDialog();
         }
 

@@ -456,7 +456,7 @@ namespace TKControlLibrary.TKInteractiveControl
             while ((DateTime.Now - _dateTime).TotalMilliseconds < 2000)
             {
                 byte[] data1 = new byte[0];
-                if (selfAdaptionDebugThree.Debugger.SendCommand(0x5B, out data1))
+                if (selfAdaptionDebugThree.Debugger.SendCommand(Debugger.CMD_FILTER, out data1))
                 {
                     for (int i = 0; i < selfAdaptionDebugThree.Channels.Count; i++) {
                         // Each 0x5B reply holds one big-endian 16-bit reading per chip channel;
@@ -525,7 +525,7 @@ namespace TKControlLibrary.TKInteractiveControl
             while ((DateTime.Now - _dateTime).TotalMilliseconds < 1000)
             {
                 byte[] data1 = new byte[0];
-                if (selfAdaptionDebugThree.Debugger.SendCommand(0x5B, out data1))
+                if (selfAdaptionDebugThree.Debugger.SendCommand(Debugger.CMD_FILTER, out data1))
                 {
                     for (int i = 0; i < selfAdaptionDebugThree.Channels.Count;i++)
                     {
@@ -601,7 +601,7 @@ namespace TKControlLibrary.TKInteractiveControl
             while ((DateTime.Now - de).TotalMilliseconds < 3000)
             {
                 byte[] data1 = new byte[0];
-                if (selfAdaptionDebugThree.Debugger.SendCommand(0x5B, out data1))
+                if (selfAdaptionDebugThree.Debugger.SendCommand(Debugger.CMD_FILTER, out data1))
                 {
                     // Channel is a list position; the reply holds each chip channel's reading at
                     // twice its chip channel number, as in getFilterOneSecondsPress.
@@ -632,14 +632,13 @@ namespace TKControlLibrary.TKInteractiveControl
                         }
                     }
                         
-                    int temp = readValue;//stable
-                    if (capacity < temp)
+                    if (capacity < readValue)
                     {
-                        capacity = temp;
+                        capacity = readValue;
                     }
-                    if (capacityMin > temp)
+                    if (capacityMin > readValue)
                     {
-                        capacityMin = temp;
+                        capacityMin = readValue;
                     }
                     // Samples are only kept while the running max-min spread stays within 30. Once
                     // the spread goes over 30 it never shrinks again, so every later sample is
@@ -879,10 +878,10 @@ namespace TKControlLibrary.TKInteractiveControl
                                         }
                                     }
                                     //设置表格的值
-                                    foreach (ChannelSettingItem_Interactive channelSettingIte in TKInteractive.stepTwoform_channelSetControl.Channel_WrapPanel.Children) {
-                                        if (channelSettingIte.Name == "TK_Channel" + i.ToString())
+                                    foreach (ChannelSettingItem_Interactive channelSettingItem in TKInteractive.stepTwoform_channelSetControl.Channel_WrapPanel.Children) {
+                                        if (channelSettingItem.Name == "TK_Channel" + i.ToString())
                                         {   
-                                            channelSettingIte.SetValue(sub_sub_reader.GetAttribute("TK_Channel" + i.ToString())
+                                            channelSettingItem.SetValue(sub_sub_reader.GetAttribute("TK_Channel" + i.ToString())
                                                 , int.Parse(sub_sub_reader.GetAttribute("TK_Threshold_Channel" + i.ToString())));
                                         }
                                     }
@@ -1187,18 +1186,18 @@ namespace TKControlLibrary.TKInteractiveControl
             if (createFile(filepath) == 0)
             {
                 string dirPath;
-                System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
-                f.Description = @"选择或新建生成项目文件夹";
+                System.Windows.Forms.FolderBrowserDialog fbd = new System.Windows.Forms.FolderBrowserDialog();
+                fbd.Description = @"选择或新建生成项目文件夹";
 
                 if (TKStart.interactivefile_save_path != null)
                 {
-                    f.SelectedPath = TKStart.interactivefile_save_path;
+                    fbd.SelectedPath = TKStart.interactivefile_save_path;
                 }
      
-                if (f.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    dirPath = f.SelectedPath;
-                    TKStart.interactivefile_save_path =  f.SelectedPath;
+                    dirPath = fbd.SelectedPath;
+                    TKStart.interactivefile_save_path =  fbd.SelectedPath;
                 }
                 else{
 
@@ -1206,10 +1205,10 @@ namespace TKControlLibrary.TKInteractiveControl
                 }              
                 Directory.CreateDirectory(dirPath);              
 
-                string XMLPath = TKStart.exe_path+ "\\Configure\\TKMlib";
-                XMLPath = System.IO.Path.Combine(XMLPath, TKStart.tKChip.TKMlibName,TKStart.tKChip.SelectedTKApplication.ApplicationModeDirectory);
+                string templatePath = TKStart.exe_path+ "\\Configure\\TKMlib";
+                templatePath = System.IO.Path.Combine(templatePath, TKStart.tKChip.TKMlibName,TKStart.tKChip.SelectedTKApplication.ApplicationModeDirectory);
                
-                if (!Directory.Exists(XMLPath))
+                if (!Directory.Exists(templatePath))
                 {
                    MessageBox.Show("项目模板不存在，导致生成失败");
                     return;
@@ -1218,13 +1217,13 @@ namespace TKControlLibrary.TKInteractiveControl
 
                 // The project template is copied before the header, so the generated tkm_config.h
                 // overwrites the template's copy.
-                WindowHelper.CopyDirectory(XMLPath, dirPath, true);
+                WindowHelper.CopyDirectory(templatePath, dirPath, true);
                 // When the copy helper has reported an include folder, the header goes there;
                 // otherwise it goes to the project root. The helper's state is then reset for the
                 // next run.
-                if (WindowHelper.dirInc32 != "")
+                if (WindowHelper.dirInc != "")
                 {
-                    File.Copy(filepath, Path.Combine(WindowHelper.dirInc32, "tkm_config.h"), true);
+                    File.Copy(filepath, Path.Combine(WindowHelper.dirInc, "tkm_config.h"), true);
                     File.Delete(filepath);
                 }
                 else
@@ -1233,7 +1232,7 @@ namespace TKControlLibrary.TKInteractiveControl
                     File.Delete(filepath);
                 }
 
-                WindowHelper.dirInc32 = "";
+                WindowHelper.dirInc = "";
 
                 MessageBox.Show(string.Format("iDesigner项目已经生成在{0}", dirPath));
                 try
@@ -1355,12 +1354,12 @@ namespace TKControlLibrary.TKInteractiveControl
 
        
 
-            OtherSettingControl s = new OtherSettingControl();
-            s.Init(((TKButtonSetting)TKStart.tKChip.SelectedTKApplication.TKSettings[0]).Others);            
-            Dictionary<string, Tuple<int, int>> name_range = s.NameToTextBoxRange;
-            Dictionary<string, string> name_comment = s.NameToComment;
-            Dictionary<string, Tuple<string, Control>> name_inputtype = s.NameToInputControl;
-            Dictionary<string, string> name_value = s.GetNameToValue(((TKButtonSetting)TKStart.tKChip.SelectedTKApplication.TKSettings[0]).Others);
+            OtherSettingControl otherSettingControl = new OtherSettingControl();
+            otherSettingControl.Init(((TKButtonSetting)TKStart.tKChip.SelectedTKApplication.TKSettings[0]).Others);            
+            Dictionary<string, Tuple<int, int>> name_range = otherSettingControl.NameToTextBoxRange;
+            Dictionary<string, string> name_comment = otherSettingControl.NameToComment;
+            Dictionary<string, Tuple<string, Control>> name_inputtype = otherSettingControl.NameToInputControl;
+            Dictionary<string, string> name_value = otherSettingControl.GetNameToValue(((TKButtonSetting)TKStart.tKChip.SelectedTKApplication.TKSettings[0]).Others);
             foreach (KeyValuePair<string, string> pair in name_value)
             {
                 string name = pair.Key;
@@ -1416,29 +1415,29 @@ namespace TKControlLibrary.TKInteractiveControl
             StringBuilder context = new StringBuilder();
            int TK_reg_TKSELL = 0;//每一位 对应switch数量0-7
            int TK_reg_TKSELH = 0;//每一位 可对应switch数量8-16
-            List<int> ll = new List<int>();
-            List<int> hh = new List<int>();
+            List<int> listMin = new List<int>();
+            List<int> listMax = new List<int>();
             for (int i = 0; i < selfAdaptionDebugThree.ChannelNumber; i++)
             {
                 int keynum = Int32.Parse(ItemDict.my_dict["TK_Channel" + i.ToString()].Substring(2));
                 if (keynum < 8)
                 {
-                    if (!ll.Contains(keynum))
+                    if (!listMin.Contains(keynum))
                     {
                         // Each distinct channel sets one bit; channels 0..7 go to the low byte and
                         // 8..15 to the high byte. Example: TK1 and TK9 give TKSELL 0x02 and TKSELH
                         // 0x02.
                         TK_reg_TKSELL += (int)Math.Pow(2, keynum);
                     }
-                    ll.Add(keynum);
+                    listMin.Add(keynum);
                 }
                 else if (keynum < 16)
                 {
-                    if (!hh.Contains(keynum))
+                    if (!listMax.Contains(keynum))
                     {
                         TK_reg_TKSELH += (int)Math.Pow(2, (keynum - 8));
                     }
-                    hh.Add(keynum);
+                    listMax.Add(keynum);
                 }
 
             }
@@ -1455,18 +1454,18 @@ namespace TKControlLibrary.TKInteractiveControl
             int TK_reg_TKSEL = 0;//将所有通道
            
            
-            List<int> ll = new List<int>();
+            List<int> listMin = new List<int>();
             for (int i = 0; i < selfAdaptionDebugThree.ChannelNumber; i++)
             {
                 int Channel_num = Int32.Parse(ItemDict.my_dict["TK_Channel" + i.ToString()].Substring(2));
               
-                    if (!ll.Contains(Channel_num))
+                    if (!listMin.Contains(Channel_num))
                     {
                         // One bit is set per distinct channel number. Example: TK0 and TK3 give
                         // 0x00000009. Duplicates are skipped so that a bit is never added twice.
                         TK_reg_TKSEL += (int)Math.Pow(2, Channel_num);
                     }
-                    ll.Add(Channel_num);
+                    listMin.Add(Channel_num);
 
             }
             context.Append("#define  TK_Channel_Sel  0x" + TK_reg_TKSEL.ToString("X").PadLeft(8, '0'));

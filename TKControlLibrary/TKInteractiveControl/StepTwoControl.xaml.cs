@@ -53,9 +53,9 @@ namespace TKControlLibrary.TKInteractiveControl
             channelSettingControl_selfAdaption.InitDefaultValue(threshold, minValue, maxValue);
         }
 
-        internal void Init(string p1, string p2, int p3, int p4, string[] ports)
+        internal void Init(string title, string prefix, int max_count, int default_count, string[] ports)
         {
-            channelSettingControl_selfAdaption.Init(p1, p2, p3, p4, ports);
+            channelSettingControl_selfAdaption.Init(title, prefix, max_count, default_count, ports);
         }
     }
 }
