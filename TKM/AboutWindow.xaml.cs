@@ -10,7 +10,7 @@ using TKControlLibrary.TKInteractiveControl;
 namespace TKM
 {
     /// <summary>
-    /// AboutWIndow.xaml 的交互逻辑
+    /// AboutWindow.xaml 的交互逻辑
     /// </summary>
     public partial class AboutWindow : Window
     {
