@@ -470,7 +470,7 @@ namespace TKM
                 interactive_main.setoutmsg += Bow_interactive_Msg;
             }
             Canvas_main.Children.Add(interactive_main);
-            interactive_main.setimagebyteo();
+            interactive_main.InitStepTwoImage();
             PinControl.SetPin();
         }
 

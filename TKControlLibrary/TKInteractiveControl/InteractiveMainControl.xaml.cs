@@ -70,7 +70,7 @@ namespace TKControlLibrary.TKInteractiveControl
             
 
         }
-        public void setimagebyteo()
+        public void InitStepTwoImage()
         {
             stepTwo.imageInit();
         }
