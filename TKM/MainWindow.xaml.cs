@@ -27,7 +27,7 @@ namespace TKM
         private InteractiveMainControl interactive_main;
         private int count = 1;
 
-        #region MyRegion 构造函数
+        #region 构造函数
 
         public MainWindow()
         {
@@ -87,7 +87,7 @@ namespace TKM
             // This must be set before UpdataChip at the end, which re-enters the handler of
             // whichever view startup names.
             TKStart.startup = TKStart.SelectForm.Debug; //打开起始界面为debug 用户点击相应按钮会变化
-            // The debug view is built here, so Button_Click later finds debug_main non-null and
+            // The debug view is built here, so btn_debug_Click later finds debug_main non-null and
             // reuses it.
             debug_main = new DebugMainControl();
             debug_main.setstartmsg += Debug_main_setstartmsg;
@@ -231,7 +231,7 @@ namespace TKM
                             else if (childNode.Name == "BurnerConfigItem")
                             {
                                 string tempVTK = "";
-                                string TEMPICDSEL = "";
+                                string chipInfo = "";
                                 string configData = "";
                                 string hexPath = "";
                                 foreach (XmlNode subChildNode in childNode.ChildNodes)
@@ -245,7 +245,7 @@ namespace TKM
                                     }
                                     else if (subChildNode.Name == "ChipInfo")
                                     {
-                                        TEMPICDSEL = subChildNode.InnerText;
+                                        chipInfo = subChildNode.InnerText;
                                     }
                                     else if (subChildNode.Name == "ConfigData")
                                     {
@@ -256,12 +256,12 @@ namespace TKM
                                         hexPath = subChildNode.InnerText;
                                     }
                                 }
-                                Tuple<string, string> t1 = new Tuple<string, string>(tempVTK, TEMPICDSEL);
+                                Tuple<string, string> key = new Tuple<string, string>(tempVTK, chipInfo);
                                 // For a repeated (VTK, ChipInfo) pair the first entry wins. Later
                                 // ones are dropped rather than letting Dictionary.Add throw.
-                                if (!chip.InteractiveDatas.ContainsKey(t1))
+                                if (!chip.InteractiveDatas.ContainsKey(key))
                                 {
-                                    chip.InteractiveDatas.Add(t1, new Tuple<string, string>(configData, hexPath));
+                                    chip.InteractiveDatas.Add(key, new Tuple<string, string>(configData, hexPath));
                                 }
                             }
                         }
@@ -299,9 +299,9 @@ namespace TKM
                 tKApplication.IsVisuable = isVisuable;
 
                 XmlNodeList xmlNodeListApplicationChild = application.ChildNodes;
-                tKApplication.ApplicationName = xmlNodeListApplicationChild[0].InnerText.ToString();
-                tKApplication.ApplicationModeDirectory = xmlNodeListApplicationChild[1].InnerText.ToString();
-                tKApplication.ApplicationHeaderFileName = xmlNodeListApplicationChild[2].InnerText.ToString();
+                tKApplication.ApplicationName = xmlNodeListApplicationChild[0].InnerText;
+                tKApplication.ApplicationModeDirectory = xmlNodeListApplicationChild[1].InnerText;
+                tKApplication.ApplicationHeaderFileName = xmlNodeListApplicationChild[2].InnerText;
                 XmlElement xmlElementTKSettings = xmlNodeListApplicationChild[3] as XmlElement;
                 tKApplication.TKSettings = GetTKsettings(xmlElementTKSettings);
                 ApplicationChoice.Add(tKApplication);
@@ -315,16 +315,16 @@ namespace TKM
         private List<TKSetting> GetTKsettings(XmlElement xmlElementTKSettings)
         {
             List<TKSetting> tKSettings = new List<TKSetting>();
-            foreach (object obj in xmlElementTKSettings.ChildNodes)
+            foreach (XmlNode settingNode in xmlElementTKSettings.ChildNodes)
             {
-                TKSetting tKSetting = TKSettingFactory.CreatTKSetting(obj as XmlNode);
+                TKSetting tKSetting = TKSettingFactory.CreatTKSetting(settingNode);
                 tKSettings.Add(tKSetting);
             }
             return tKSettings;
         }
 
         private DebugMainControl debug_main;
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void btn_debug_Click(object sender, RoutedEventArgs e)
         {
             // Already on the debug view, the port check is skipped, so UpdataChip can re-enter
             // this handler while a port is open.
@@ -365,7 +365,7 @@ namespace TKM
             toolStripStatusLabel1.Text = str;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void btn_config_Click(object sender, RoutedEventArgs e)
         {
             // 检测串口是否被占用
             if (TKStart.startup == TKStart.SelectForm.Debug || TKStart.startup == TKStart.SelectForm.Interactive)
@@ -609,12 +609,12 @@ namespace TKM
             // the re-entered handler creates them first.
             if (TKStart.startup == TKStart.SelectForm.Setting)
             {
-                Button_Click_1(null, null);
+                btn_config_Click(null, null);
                 config_main.InitApplication();
             }
             if (TKStart.startup == TKStart.SelectForm.Debug)
             {
-                Button_Click(null, null);
+                btn_debug_Click(null, null);
             }
             if (TKStart.startup == TKStart.SelectForm.Interactive)
             {
