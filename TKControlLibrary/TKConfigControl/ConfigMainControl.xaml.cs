@@ -89,7 +89,7 @@ namespace TKControlLibrary.TKConfigControl
             // It is static, so all instances share it.
             ports1 = Computeports(port, "TK_Ch");
             // ports comes from the pin map's keys in dictionary order. num and lable are not used.
-            ports = Computeports2(port, "TK");
+            ports = ComputeLocationPorts(port, "TK");
             foreach(var item in TKStart.tKChipItem.Parent.ApplicationChoice)
             {
                 FiveSettingControl temp = Application_FiveSetting_dic[item];
@@ -223,7 +223,7 @@ namespace TKControlLibrary.TKConfigControl
             return ports;
         }
 
-        public string[] Computeports2(int num, string lable)
+        public string[] ComputeLocationPorts(int num, string lable)
         {
             string[] portss = new string[TKStart.tKChipItem.dicLocation.Keys.Count];
             int i = 0;

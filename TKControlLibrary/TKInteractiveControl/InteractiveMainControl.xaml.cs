@@ -64,7 +64,7 @@ namespace TKControlLibrary.TKInteractiveControl
             List<TKSettingItem> buttons = (TKStart.tKChip.ApplicationChoice[0].TKSettings[0] as TKButtonSetting).Buttons;
             stepTwo.InitDefaultValue(buttons[0].DefaultThresholdValue, buttons[0].MinimumText, buttons[0].MaximumText);
             int chipchannels = TKStart.tKChip.TKChannelNumber;
-            stepTwo.Init("触控按键个数", "TK_Channel", chipchannels, chip_init_value, Computeports2());
+            stepTwo.Init("触控按键个数", "TK_Channel", chipchannels, chip_init_value, ComputeLocationPorts());
             stepTwo.imageInit();
             
             
@@ -104,7 +104,7 @@ namespace TKControlLibrary.TKInteractiveControl
         /// Builds a pin name array from the dicLocation keys, in the order the dictionary
         /// enumerates them.
         /// </summary>
-        public string[] Computeports2()
+        public string[] ComputeLocationPorts()
         {
             string[] ports2 = new string[TKStart.tKChipItem.dicLocation.Keys.Count];
             int i = 0;
